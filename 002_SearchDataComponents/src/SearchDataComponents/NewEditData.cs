@@ -94,6 +94,14 @@ namespace SearchDataComponents
             else
             {
                 bs.DataSource = dt;
+                // Mono's grid makes its columns when its handle is created and when its DataSource
+                // is set, not when the BindingSource gets another list.
+                if (IsHandleCreated)
+                {
+                    IntPtr handle = dataGridViewData.Handle;
+                }
+                dataGridViewData.DataSource = null;
+                dataGridViewData.DataSource = bs;
                 if (hidenColumn.Length > 0)
                 {
                     // Displays the hidden column last; it is also made invisible just below.

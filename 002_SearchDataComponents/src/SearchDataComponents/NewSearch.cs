@@ -139,6 +139,14 @@ namespace SearchDataComponents
 			}
 
 			bs.DataSource = dt;
+			// Mono's grid makes its columns when its handle is created and when its DataSource
+			// is set, not when the BindingSource gets another list.
+			if (IsHandleCreated)
+			{
+				IntPtr handle = dataGridViewData.Handle;
+			}
+			dataGridViewData.DataSource = null;
+			dataGridViewData.DataSource = bs;
 			foreach (DataGridViewColumn col in dataGridViewData.Columns)
 			{
 				col.Visible = col.DataPropertyName == column;
