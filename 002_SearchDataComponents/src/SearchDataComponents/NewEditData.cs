@@ -58,6 +58,20 @@ namespace SearchDataComponents
         }
 
         /// <summary>
+        /// Mono's grid makes its columns when its handle is created and when its DataSource is
+        /// set, not when the BindingSource gets another list, so the grid is bound again.
+        /// </summary>
+        private void Rebind()
+        {
+            if (IsHandleCreated)
+            {
+                IntPtr handle = dataGridViewData.Handle;
+            }
+            dataGridViewData.DataSource = null;
+            dataGridViewData.DataSource = bs;
+        }
+
+        /// <summary>
         /// Detaches and disposes the current table, then hides the grid.
         /// </summary>
         public void ClearTable()
@@ -94,14 +108,7 @@ namespace SearchDataComponents
             else
             {
                 bs.DataSource = dt;
-                // Mono's grid makes its columns when its handle is created and when its DataSource
-                // is set, not when the BindingSource gets another list.
-                if (IsHandleCreated)
-                {
-                    IntPtr handle = dataGridViewData.Handle;
-                }
-                dataGridViewData.DataSource = null;
-                dataGridViewData.DataSource = bs;
+                Rebind();
                 if (hidenColumn.Length > 0)
                 {
                     // Displays the hidden column last; it is also made invisible just below.
@@ -164,11 +171,11 @@ namespace SearchDataComponents
                     catch { }
                 }
             }
-            ArrangeTextBoxes();
-
             // Width-change handling is switched on only now, because setting widths above raises
-            // ColumnWidthChanged while the panels are still being built.
+            // ColumnWidthChanged while the panels are still being built. It is on before the
+            // grid is moved, as Mono then fills the columns' widths anew.
             maskEvents = false;
+            ArrangeTextBoxes();
 
             // Marks the loaded rows as unchanged, so that RowsUpdated and RowsAdded report only
             // edits made after this call.

@@ -101,12 +101,27 @@ namespace SearchDataComponents
 			base.DestroyHandle();
 		}
 
+		/// <summary>
+		/// Mono's grid makes its columns when its handle is created and when its DataSource is
+		/// set, not when the BindingSource gets another list, so the grid is bound again.
+		/// </summary>
+		private void Rebind()
+		{
+			if (IsHandleCreated)
+			{
+				IntPtr handle = dataGridViewData.Handle;
+			}
+			dataGridViewData.DataSource = null;
+			dataGridViewData.DataSource = bs;
+		}
+
 		public void ClearTable()
 		{
 			if (bs.DataSource != null)
 			{
 				DataTable tempDataTable = (bs.DataSource as DataTable);
 				bs.DataSource = null;
+				Rebind();
 				tempDataTable.Dispose();
 				dataGridViewData.Visible = false;
 			}
@@ -139,14 +154,7 @@ namespace SearchDataComponents
 			}
 
 			bs.DataSource = dt;
-			// Mono's grid makes its columns when its handle is created and when its DataSource
-			// is set, not when the BindingSource gets another list.
-			if (IsHandleCreated)
-			{
-				IntPtr handle = dataGridViewData.Handle;
-			}
-			dataGridViewData.DataSource = null;
-			dataGridViewData.DataSource = bs;
+			Rebind();
 			foreach (DataGridViewColumn col in dataGridViewData.Columns)
 			{
 				col.Visible = col.DataPropertyName == column;
