@@ -58,15 +58,11 @@ namespace SearchDataComponents
         }
 
         /// <summary>
-        /// Mono's grid makes its columns when its handle is created and when its DataSource is
-        /// set, not when the BindingSource gets another list, so the grid is bound again.
+        /// Mono's grid makes its columns when its DataSource is set, not when the BindingSource
+        /// gets another list, so the grid is bound again.
         /// </summary>
         private void Rebind()
         {
-            if (IsHandleCreated)
-            {
-                IntPtr handle = dataGridViewData.Handle;
-            }
             dataGridViewData.DataSource = null;
             dataGridViewData.DataSource = bs;
         }

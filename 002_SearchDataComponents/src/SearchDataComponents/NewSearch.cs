@@ -79,6 +79,7 @@ namespace SearchDataComponents
 			InitializeComponent();
 
 			dataGridViewData.DataSource = bs;
+			dataGridViewData.DataBindingComplete += new DataGridViewBindingCompleteEventHandler(dataGridViewData_DataBindingComplete);
 
 			// The tick runs after the messages of the focus change have been processed, so the
 			// text selection and the cleared row selection stick.
@@ -102,17 +103,26 @@ namespace SearchDataComponents
 		}
 
 		/// <summary>
-		/// Mono's grid makes its columns when its handle is created and when its DataSource is
-		/// set, not when the BindingSource gets another list, so the grid is bound again.
+		/// Mono's grid makes its columns when its DataSource is set, not when the BindingSource
+		/// gets another list, so the grid is bound again.
 		/// </summary>
 		private void Rebind()
 		{
-			if (IsHandleCreated)
-			{
-				IntPtr handle = dataGridViewData.Handle;
-			}
 			dataGridViewData.DataSource = null;
 			dataGridViewData.DataSource = bs;
+		}
+
+		/// <summary>
+		/// Mono binds the grid anew when its handle is created, which makes every column again, so
+		/// only the search column is shown again, filling the list.
+		/// </summary>
+		private void dataGridViewData_DataBindingComplete(object sender, DataGridViewBindingCompleteEventArgs e)
+		{
+			foreach (DataGridViewColumn col in dataGridViewData.Columns)
+			{
+				col.Visible = col.DataPropertyName == column;
+				col.AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+			}
 		}
 
 		public void ClearTable()
