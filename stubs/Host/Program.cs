@@ -1,7 +1,7 @@
 // Stand-in for the host program that loads the plug-in: one window that creates the plug-in,
-// shows its form beside nothing else and does the host's part, no more: Upload (enabled while
-// the plug-in says the mandatory fields are filled), Save for later and Upload saved (through
-// <document>.upload.xml), Clear, and Insert, which sends a piece of text into the focused field.
+// shows its form and does the host's part, no more: Upload (enabled while the plug-in says the
+// mandatory fields are filled), Save for later and Upload saved (through <document>.upload.xml),
+// Clear, and Insert, which sends the text of the box at the bottom into the focused field.
 //
 // Host.exe <repository endpoint> <user> <password> <document>
 using System;
@@ -31,11 +31,10 @@ namespace Host
             ToolStripButton save = new ToolStripButton("Save for later");
             ToolStripButton uploadSaved = new ToolStripButton("Upload saved");
             ToolStripButton clear = new ToolStripButton("Clear");
-            ToolStripTextBox text = new ToolStripTextBox();
-            text.AutoSize = false;
-            text.Width = 100;
+            TextBox text = new TextBox();
+            text.Dock = DockStyle.Bottom;
             ToolStripButton insert = new ToolStripButton("Insert");
-            tools.Items.AddRange(new ToolStripItem[] { upload, save, uploadSaved, clear, new ToolStripSeparator(), insert, text });
+            tools.Items.AddRange(new ToolStripItem[] { upload, save, uploadSaved, clear, new ToolStripSeparator(), insert });
             StatusStrip status = new StatusStrip();
             ToolStripStatusLabel result = new ToolStripStatusLabel();
             status.Items.Add(result);
@@ -64,6 +63,7 @@ namespace Host
             plugin.UI.Dock = DockStyle.Fill;
             form.Controls.Add(plugin.UI);
             form.Controls.Add(tools);
+            form.Controls.Add(text);
             form.Controls.Add(status);
             form.Shown += delegate
             {

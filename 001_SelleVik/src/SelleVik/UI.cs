@@ -139,15 +139,16 @@ namespace SelleVik
             string text="{\r\n\"itemKind\" : \"type\",\r\n\"itemId\" : \"may:sapDocument\"\r\n}";
             byte[] bytes = System.Text.Encoding.UTF8.GetBytes(text);
             req.ContentLength = bytes.Length;
-            // The body must be written before GetResponse sends the request; ContentLength has to
-            // match the byte count.
-            using (Stream os = req.GetRequestStream())
-            {
-                os.Write(bytes, 0, bytes.Length); //Push it out there
-            }
-
             try
             {
+                // The body must be written before GetResponse sends the request; ContentLength has
+                // to match the byte count. Writing it connects, so a server that is down ends in
+                // the error dialog too.
+                using (Stream os = req.GetRequestStream())
+                {
+                    os.Write(bytes, 0, bytes.Length); //Push it out there
+                }
+
                 Stream s=req.GetResponse().GetResponseStream();
                 TextReader tr = new StreamReader(s);
                 string result = tr.ReadToEnd();
