@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Xml;
 using AlfrescoNetClient;
@@ -20,11 +21,12 @@ namespace SelleVik
         public event EnableUploadDelegate EnableUpload;
 
         /// <summary>
-        /// Reads SelleVik.settings.xml from beside the plug-in's DLL.
+        /// Reads SelleVik.settings.xml from beside the plug-in's DLL (where it was loaded from, also
+        /// when the host runs a shadow copy).
         /// </summary>
         public Plugin()
         {
-            string folder = Path.GetDirectoryName(typeof(Plugin).Assembly.Location);
+            string folder = Path.GetDirectoryName(new Uri(typeof(Plugin).Assembly.CodeBase).LocalPath);
             XmlDocument settings = new XmlDocument();
             settings.Load(Path.Combine(folder, "SelleVik.settings.xml"));
             XmlElement root = settings.DocumentElement;

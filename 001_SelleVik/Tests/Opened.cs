@@ -1,0 +1,118 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using SearchDataComponents;
+
+namespace SelleVik.Tests
+{
+    /// <summary>
+    /// The plug-in as the host stand-in joins it: a Plugin on a document, its UI in a shown
+    /// window, Init called with a repository client. Also answers the modal dialogs it opens.
+    /// </summary>
+    class Opened : IDisposable
+    {
+        public readonly Plugin Plugin = new Plugin();
+        public readonly Form Form = new Form();
+        public bool? UploadEnabled;
+
+        public Opened(Repository repository, string password = Repository.Password)
+        {
+            string document = Path.Combine(Path.GetTempPath(), "scan" + Guid.NewGuid().ToString("N") + ".pdf");
+            File.WriteAllText(document, "a scanned invoice");
+            Plugin.DocumentPath = document;
+            Plugin.EnableUpload += delegate (bool enable) { UploadEnabled = enable; };
+            Form.Size = new Size(500, 650);
+            Plugin.UI.Dock = DockStyle.Fill;
+            Form.Controls.Add(Plugin.UI);
+            Form.Show();
+            Application.DoEvents();
+            Plugin.Init(repository.Client(password));
+            Application.DoEvents();
+        }
+
+        public Metadata this[string name]
+        {
+            get { return Plugin.UI.GetMetadata(name); }
+        }
+
+        public NewSearch Supplier
+        {
+            get { return (NewSearch)this["may:supplierNumber"].CustomControl; }
+        }
+
+        /// <summary>
+        /// Types into the supplier box and picks the first row the list offers.
+        /// </summary>
+        public void PickSupplier(string typed)
+        {
+            NewSearch ns = Supplier;
+            ns.Focus();
+            Application.DoEvents();
+            ns.SetValue(typed);
+            DataGridView list = Get<DataGridView>(ns, "dataGridViewData");
+            list.Rows[0].Selected = true;
+            Call(ns, "Collapse", false);
+        }
+
+        /// <summary>
+        /// Fills every mandatory field: the supplier, the record number and the amount.
+        /// </summary>
+        public void Fill()
+        {
+            PickSupplier("acme");
+            this["may:recordNumber"].Value = "4711";
+            this["may:recordDate"].Value = new DateTime(2014, 3, 5);
+            this["may:recordAmount"].Value = "12,50";
+        }
+
+        public static T Get<T>(object owner, string field)
+        {
+            return (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        public static object Call(object owner, string method, params object[] args)
+        {
+            return owner.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(owner, args);
+        }
+
+        /// <summary>
+        /// Runs action; the first modal window it opens is handed to answer, which must close it.
+        /// Returns that window's title, or null when none opened.
+        /// </summary>
+        public static string OnDialog(Action action, Action<Form> answer)
+        {
+            string title = null;
+            Timer timer = new Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible);
+                if (dialog != null)
+                {
+                    timer.Stop();
+                    title = dialog.Text;
+                    answer(dialog);
+                }
+            };
+            timer.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+            return title;
+        }
+
+        public void Dispose()
+        {
+            Form.Dispose();
+            File.Delete(Plugin.DocumentPath);
+        }
+    }
+}
