@@ -44,6 +44,8 @@ namespace SelleVik.Tests
             }
             suppliers.Rows.Add("L100", "Acme GmbH", "Hauptstraße 1", "10115", "Berlin");
             suppliers.Rows.Add("L300", "<b>Nordlicht</b> AG", "Hafenstraße 3", "20095", "Hamburg");
+            suppliers.Rows.Add("L900", "", "Ohne Name 1", "", "");
+            suppliers.Rows.Add("", "Ohne Nummer", "", "", "");
             suppliers.WriteXmlSchema(Path.Combine(cache, "Lieferanten.schema.xml"));
             suppliers.WriteXml(Path.Combine(cache, "Lieferanten.cache.xml"));
 
