@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using PluginInterface;
 using SearchDataComponents;
+using SearchData.Tests;
 using Xunit;
 
 namespace SelleVik.Tests
@@ -73,13 +74,13 @@ namespace SelleVik.Tests
             {
                 MetadataControl control = Lookups(form, new Dictionary<string, string> { { "may:regions", "cat:mw:" + Regions } });
                 Metadata regions = control.GetMetadata("may:regions");
-                Button button = Opened.Get<Button>(regions, "button");
-                string title = Opened.OnDialog(() => button.PerformClick(), delegate (Form f)
+                Button button = Ui.Get<Button>(regions, "button");
+                string title = Ui.OnDialog(() => button.PerformClick(), delegate (Form f)
                 {
                     AlfrescoLookup lookup = (AlfrescoLookup)f;
                     lookup.SelectedCats = lookup.GetCats().Where(c => c.Name == "Europe").ToArray();
-                    Opened.Get<TextBox>(lookup, "newCategory").Text = "Oceania";
-                    Opened.Get<Button>(lookup, "add").PerformClick();
+                    Ui.Get<TextBox>(lookup, "newCategory").Text = "Oceania";
+                    Ui.Get<Button>(lookup, "add").PerformClick();
                     f.DialogResult = DialogResult.OK;
                 });
                 Assert.Equal("Categories - may:regions", title);

@@ -1,16 +1,15 @@
 using System;
 using System.Drawing;
 using System.IO;
-using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
+using SearchData.Tests;
 using SearchDataComponents;
 
 namespace SelleVik.Tests
 {
     /// <summary>
     /// The plug-in as the host stand-in joins it: a Plugin on a document, its UI in a shown
-    /// window, Init called with a repository client. Also answers the modal dialogs it opens.
+    /// window, Init called with a repository client.
     /// </summary>
     class Opened : IDisposable
     {
@@ -52,9 +51,9 @@ namespace SelleVik.Tests
             ns.Focus();
             Application.DoEvents();
             ns.SetValue(typed);
-            DataGridView list = Get<DataGridView>(ns, "dataGridViewData");
+            DataGridView list = Ui.Get<DataGridView>(ns, "dataGridViewData");
             list.Rows[0].Selected = true;
-            Call(ns, "Collapse", false);
+            Ui.Call(ns, "Collapse", false);
         }
 
         /// <summary>
@@ -66,47 +65,6 @@ namespace SelleVik.Tests
             this["may:recordNumber"].Value = "4711";
             this["may:recordDate"].Value = new DateTime(2014, 3, 5);
             this["may:recordAmount"].Value = "12,50";
-        }
-
-        public static T Get<T>(object owner, string field)
-        {
-            return (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
-        public static object Call(object owner, string method, params object[] args)
-        {
-            return owner.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(owner, args);
-        }
-
-        /// <summary>
-        /// Runs action; the first modal window it opens is handed to answer, which must close it.
-        /// Returns that window's title, or null when none opened.
-        /// </summary>
-        public static string OnDialog(Action action, Action<Form> answer)
-        {
-            string title = null;
-            Timer timer = new Timer();
-            timer.Interval = 50;
-            timer.Tick += delegate
-            {
-                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible);
-                if (dialog != null)
-                {
-                    timer.Stop();
-                    title = dialog.Text;
-                    answer(dialog);
-                }
-            };
-            timer.Start();
-            try
-            {
-                action();
-            }
-            finally
-            {
-                timer.Dispose();
-            }
-            return title;
         }
 
         public void Dispose()

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
+using SearchData.Tests;
 using Xunit;
 
 namespace SelleVik.Tests
@@ -32,9 +33,9 @@ namespace SelleVik.Tests
                 Assert.Equal(Metadata.Type.number, o["may:recordAmount"].MetaType);
                 Assert.False(o["may:supplierName"].Visible);
                 Assert.True(o["may:location"].Mandatory);
-                Assert.Equal(Color.Red, Opened.Get<Label>(o["may:location"], "label").ForeColor);
+                Assert.Equal(Color.Red, Ui.Get<Label>(o["may:location"], "label").ForeColor);
                 o["may:location"].Value = "Berlin";
-                Assert.Equal(Color.Black, Opened.Get<Label>(o["may:location"], "label").ForeColor);
+                Assert.Equal(Color.Black, Ui.Get<Label>(o["may:location"], "label").ForeColor);
             }
         }
 
@@ -42,7 +43,7 @@ namespace SelleVik.Tests
         public void OpenWithAWrongPasswordShowsTheErrorDialog()
         {
             Opened o = null;
-            string title = Opened.OnDialog(() => o = new Opened(repository, "wrong"), f => f.Close());
+            string title = Ui.OnDialog(() => o = new Opened(repository, "wrong"), f => f.Close());
             using (o)
             {
                 Assert.Equal("SAP Demo Plugin", title);
@@ -70,8 +71,8 @@ namespace SelleVik.Tests
             using (Opened o = new Opened(repository))
             {
                 o.Supplier.GetValue();
-                ToolStrip tools = Opened.Get<ToolStrip>(o.Plugin.UI, "toolStripRefresh");
-                string title = Opened.OnDialog(() => tools.Items[0].PerformClick(), f => f.Close());
+                ToolStrip tools = Ui.Get<ToolStrip>(o.Plugin.UI, "toolStripRefresh");
+                string title = Ui.OnDialog(() => tools.Items[0].PerformClick(), f => f.Close());
                 Assert.Equal("SAP Demo Plugin", title);
                 // The list read from the cache stays.
                 o.PickSupplier("acme");
@@ -127,7 +128,7 @@ namespace SelleVik.Tests
             {
                 o.Fill();
                 o["may:recordNumber"].Value = "1001";
-                TextBox newTags = Opened.Get<TextBox>(Opened.Get<PluginInterface.TagsControl>(o.Plugin.UI, "tagsControl"), "newTagsBox");
+                TextBox newTags = Ui.Get<TextBox>(Ui.Get<PluginInterface.TagsControl>(o.Plugin.UI, "tagsControl"), "newTagsBox");
                 newTags.Text = "Eilig";
                 string id = o.Plugin.Upload(null);
                 Assert.False(id.StartsWith("!"), id);
@@ -175,11 +176,11 @@ namespace SelleVik.Tests
         {
             using (Opened o = new Opened(repository))
             {
-                PluginInterface.TagsControl tags = Opened.Get<PluginInterface.TagsControl>(o.Plugin.UI, "tagsControl");
-                FlowLayoutPanel list = Opened.Get<FlowLayoutPanel>(tags, "list");
+                PluginInterface.TagsControl tags = Ui.Get<PluginInterface.TagsControl>(o.Plugin.UI, "tagsControl");
+                FlowLayoutPanel list = Ui.Get<FlowLayoutPanel>(tags, "list");
                 Assert.Contains("Rechnung", list.Controls.Cast<Control>().Select(c => c.Text));
                 ((CheckBox)list.Controls.Cast<Control>().First(c => c.Text == "Rechnung")).Checked = true;
-                Opened.Get<TextBox>(tags, "newTagsBox").Text = "Neu, rechnung";
+                Ui.Get<TextBox>(tags, "newTagsBox").Text = "Neu, rechnung";
 
                 AlfrescoNetClient.ObjectTag[] sent = o.Plugin.GetTags();
                 Assert.Equal(new[] { "Rechnung", "Neu" }, sent.Select(t => t.name).ToArray());

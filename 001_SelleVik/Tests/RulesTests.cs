@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
+using SearchData.Tests;
 using Xunit;
 
 namespace SelleVik.Tests
@@ -78,7 +79,7 @@ namespace SelleVik.Tests
                 Func<char, bool> refused = delegate (char c)
                 {
                     KeyPressEventArgs e = new KeyPressEventArgs(c);
-                    Opened.Call(amount, "t_KeyPress", box, e);
+                    Ui.Call(amount, "t_KeyPress", box, e);
                     return e.Handled;
                 };
                 Assert.False(refused('5'));
@@ -90,7 +91,7 @@ namespace SelleVik.Tests
                 Assert.Equal(12.5, amount.Value);
 
                 box.Text = "12,5,0";
-                Opened.Call(amount, "t_Leave", box, EventArgs.Empty);
+                Ui.Call(amount, "t_Leave", box, EventArgs.Empty);
                 Assert.Equal("", box.Text);
                 Assert.Equal(0.0, amount.Value);
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Drawing;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -10,9 +9,9 @@ using Xunit;
 namespace SearchData.Tests
 {
     /// <summary>
-    /// Shows controls in a real window (under Xvfb) and answers the modal dialogs they open.
+    /// Shows the 002 controls in a real window (under Xvfb) and fills their edit dialogs.
     /// </summary>
-    static class Ui
+    static partial class Ui
     {
         public static Form Show(Control control)
         {
@@ -24,50 +23,6 @@ namespace SearchData.Tests
             form.Show();
             Application.DoEvents();
             return form;
-        }
-
-        public static T Get<T>(object owner, string field)
-        {
-            return (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
-        public static object Call(object owner, string method, params object[] args)
-        {
-            return owner.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(owner, args);
-        }
-
-        /// <summary>
-        /// Runs action; the first modal window it opens is handed to answer, which must close it.
-        /// Returns the title of that window, or null when none opened.
-        /// </summary>
-        public static string OnDialog(Action action, Action<Form> answer)
-        {
-            string title = null;
-            Timer timer = new Timer();
-            timer.Interval = 50;
-            timer.Tick += delegate
-            {
-                foreach (Form f in Application.OpenForms)
-                {
-                    if (f.Modal && f.Visible)
-                    {
-                        timer.Stop();
-                        title = f.Text;
-                        answer(f);
-                        return;
-                    }
-                }
-            };
-            timer.Start();
-            try
-            {
-                action();
-            }
-            finally
-            {
-                timer.Dispose();
-            }
-            return title;
         }
 
         /// <summary>

@@ -34,26 +34,27 @@ namespace Example
 
             Form form = new Form();
             form.Text = "SearchData example - " + args[0];
-            form.Size = new Size(800, 600);
+            form.Size = new Size(800, 720);
 
             NewSearch search = new NewSearch();
-            search.Location = new Point(8, 8);
+            search.Location = new Point(8, 490);
             search.Width = 400;
             Label chosen = new Label();
-            chosen.Location = new Point(420, 10);
+            chosen.Location = new Point(420, 492);
             chosen.AutoSize = true;
             search.SelectedChanged += delegate { chosen.Text = "Chosen: " + search.GetValue(); };
 
             NewEditData edit = new NewEditData();
-            edit.Location = new Point(8, 40);
+            edit.Location = new Point(8, 8);
             edit.Size = new Size(770, 260);
             edit.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 
             SearchDataControl grid = new SearchDataControl("example");
-            grid.Location = new Point(8, 310);
-            grid.Size = new Size(770, 240);
-            grid.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            grid.Location = new Point(8, 276);
+            grid.Size = new Size(770, 200);
+            grid.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 
+            // The search box comes last, so its list drops down over the free space below.
             form.Controls.AddRange(new Control[] { edit, grid, chosen, search });
             // The grids are filled once the window is shown, so that their columns are laid out.
             form.Shown += delegate
