@@ -136,7 +136,7 @@ namespace SelleVik.Tests
             Assert.Equal(new[] { "code", "name" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToArray());
             Assert.Equal(DBNull.Value, table.Rows[0]["name"]);
             Assert.Equal("B", table.Rows[1]["name"]);
-            Assert.Equal(0, CustomerData.ToDataTable(new List<Dictionary<string, string>>()).Columns.Count);
+            Assert.Empty(CustomerData.ToDataTable(new List<Dictionary<string, string>>()).Columns);
         }
 
         [Fact]
