@@ -4,10 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
-using System.Windows.Forms;
-using System.Xml;
 using AlfrescoNetClient;
 using Xunit;
 
@@ -67,6 +64,8 @@ namespace SelleVik.Tests
                 RedirectStandardOutput = true
             });
             server.StandardOutput.ReadLine();
+            // The server logs each request; reading on keeps its output pipe from filling up.
+            new Thread(() => server.StandardOutput.ReadToEnd()) { IsBackground = true }.Start();
             Endpoint = prefix + "alfresco/api";
         }
 

@@ -2,7 +2,6 @@
 // type new tags (comma separated) and a refresh button.
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using AlfrescoNetClient;
