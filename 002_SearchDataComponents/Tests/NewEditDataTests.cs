@@ -62,6 +62,32 @@ namespace SearchData.Tests
         }
 
         [Fact]
+        public void SetTableAgainReplacesTheBoxesAndNoTableClearsThem()
+        {
+            Form form; DataTable dt;
+            NewEditData edit = Edit(out form, out dt);
+            using (form)
+            {
+                Panel[] old = Ui.Get<Panel[]>(edit, "panels");
+                DataTable more = Ui.Suppliers();
+                more.Columns.Add("id");
+                more.Columns.Add("zip");
+                edit.SetTable(more, "id", "name", "", "", null);
+                Assert.True(old.All(p => p.IsDisposed));
+                Assert.Equal(5, edit.Controls.OfType<Panel>().Count());
+
+                // Typing into a box of a cleared table, then a table again after no table.
+                edit.ClearTable();
+                Ui.Get<TextBox[]>(edit, "textBoxes")[1].Text = "acme";
+                edit.SetTable(null, "", "", "", "", null);
+                Assert.Empty(edit.Controls.OfType<Panel>());
+                edit.SetTable(Ui.Suppliers(), "", "", "", "", null);
+                Assert.True(Ui.Get<DataGridView>(edit, "dataGridViewData").Visible);
+                Assert.Equal(new[] { "L100", "L200", "L300", "L400" }, Shown(edit));
+            }
+        }
+
+        [Fact]
         public void SearchBoxesFilterWithAndAndTakeWildcardsLiterally()
         {
             Form form; DataTable dt;

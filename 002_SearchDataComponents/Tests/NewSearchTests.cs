@@ -24,6 +24,11 @@ namespace SearchData.Tests
                 Assert.Equal(new[] { "Acme GmbH", "Acme Nord" }, Listed(ns));
                 ns.SetValue("o'n");
                 Assert.Equal(new[] { "O'Neil Ltd" }, Listed(ns));
+                // Wildcards and brackets are taken literally.
+                ns.SetValue("50% [r");
+                Assert.Equal(new[] { "Schmidt 50% [Rabatt]" }, Listed(ns));
+                ns.SetValue("*");
+                Assert.Empty(Listed(ns));
                 // Only the search column is shown in the list.
                 DataGridView grid = Ui.Get<DataGridView>(ns, "dataGridViewData");
                 Assert.Equal(new[] { "name" }, grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Select(c => c.Name).ToArray());

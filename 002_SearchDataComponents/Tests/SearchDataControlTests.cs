@@ -51,6 +51,13 @@ namespace SearchData.Tests
                 Assert.Equal(-1, dgv.Rows[0].Tag);
                 Assert.Equal("tip", dgv.Rows[0].Cells[1].ToolTipText);
                 Assert.Equal("B", dgv.Rows[2].Cells["name"].Value);
+
+                // Init again with the same names, and with one column, which then fills the width.
+                control.Init(new[] { "code" }, new[] { new object[] { "L1" } }, null, true, "tip", "", "");
+                control.Init(new[] { "code" }, new[] { new object[] { "L1" } }, null, true, "tip", "", "");
+                Assert.Equal(2, dgv.Columns.Count);
+                Assert.Equal(DataGridViewAutoSizeColumnMode.Fill, dgv.Columns["code"].AutoSizeMode);
+                Assert.NotEqual(DataGridViewAutoSizeColumnMode.Fill, dgv.Columns[0].AutoSizeMode);
             }
         }
 
@@ -67,6 +74,14 @@ namespace SearchData.Tests
                 control.Init(more, "tip");
                 Assert.Equal(6, Dgv(control).Rows.Count);
                 Assert.Equal("acme", Dgv(control).Rows[0].Cells["name"].Value);
+            }
+            control = Grid(out form, Ui.Suppliers(), true);
+            using (form)
+            {
+                control.Init(Ui.Suppliers(), "tip");
+                Assert.IsType<DataGridViewCheckBoxColumn>(Dgv(control).Columns[0]);
+                Assert.Equal(5, Dgv(control).Rows.Count);
+                Assert.False((bool)Dgv(control).Rows[4].Cells[0].Value);
             }
         }
 
@@ -91,6 +106,15 @@ namespace SearchData.Tests
                 Assert.Equal(new[] { "L100", "L200", "L400" }, Visible(control));
                 control.ClearData();
                 Assert.Equal(4, Visible(control).Length);
+
+                // Cleared again with no current cell, unchecking the last checked row still tells
+                // that nothing is selected any more.
+                Dgv(control).CurrentCell = null;
+                control.ClearData();
+                bool? selected = null;
+                control.SelectedChanged += delegate (bool s) { selected = s; };
+                Dgv(control).Rows[2].Cells[0].Value = false;
+                Assert.False(selected);
             }
         }
 

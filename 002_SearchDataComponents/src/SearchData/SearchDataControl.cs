@@ -56,7 +56,10 @@ namespace SearchData
         public void Init(string[] columns, object[][] values, XmlElement contextXml, bool multiselect, 
             string searchTooltipText, string clearSearchText, string clearAreaText)
         {
+            // Mono's grid cannot clear the columns of a multiselect grid while a cell is current.
+            this.dgv.CurrentCell = null;
             this.dgv.Columns.Clear();
+            this.cols.Clear();
             // Masks ColumnsChanged until the end, because adding columns and applying the saved
             // layout raise width and display-index events.
             this.maskColumnsChanged = true;
@@ -99,7 +102,7 @@ namespace SearchData
             if (columns.Length == 1)
             {
                 this.dgv.ColumnHeadersVisible = false;
-                this.dgv.Columns[0].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+                this.dgv.Columns[multiselect ? 1 : 0].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
             }
             if (contextXml != null)
             {
@@ -188,8 +191,20 @@ namespace SearchData
                     recRow = this.dgv.Rows[0];
                 }
             }
+            // Mono's grid cannot clear the columns of a multiselect grid while a cell is current.
+            this.dgv.CurrentCell = null;
             this.dgv.Columns.Clear();
             this.cols.Clear();
+            // The checkbox column is cleared with the others, so multiselect adds it again.
+            if (multiselect)
+            {
+                DataGridViewCheckBoxColumn chk = new DataGridViewCheckBoxColumn();
+                chk.Frozen = true;
+                chk.Width = 24;
+                chk.ReadOnly = false;
+                chk.Resizable = DataGridViewTriState.False;
+                this.dgv.Columns.Add(chk);
+            }
             for (int i = 0; i < table.Columns.Count; i++)
             {
                 DataGridViewColumn col = new DataGridViewColumn();
@@ -203,7 +218,7 @@ namespace SearchData
             if (cols.Count == 1)
             {
                 this.dgv.ColumnHeadersVisible = false;
-                this.dgv.Columns[0].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+                this.dgv.Columns[multiselect ? 1 : 0].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
             }
             if (recRow == null)
             {
@@ -268,7 +283,10 @@ namespace SearchData
         /// </summary>
         public void Init(DataTable table, XmlElement contextXml, bool multiselect, string searchTooltipText, string clearSearchText, string clearAreaText)
         {
+            // Mono's grid cannot clear the columns of a multiselect grid while a cell is current.
+            this.dgv.CurrentCell = null;
             this.dgv.Columns.Clear();
+            this.cols.Clear();
             this.maskColumnsChanged = true;
             this.multiselect = multiselect;
             if (clearSearchText.Length > 0)
@@ -305,7 +323,7 @@ namespace SearchData
             if (cols.Count == 1)
             {
                 this.dgv.ColumnHeadersVisible = false;
-                this.dgv.Columns[0].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+                this.dgv.Columns[multiselect ? 1 : 0].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
             }
             if (contextXml != null)
             {
@@ -433,7 +451,8 @@ namespace SearchData
             {
                 DataGridViewRow row = this.dgv.Rows[0];
                 this.dgv.CancelEdit();
-                for (int i = 0; i < this.dgv.Columns.Count; i++)
+                // In multiselect mode column 0 is the checkbox, which keeps its false.
+                for (int i = this.multiselect ? 1 : 0; i < this.dgv.Columns.Count; i++)
                 {
                     row.Cells[i].Value = "";
                 }

@@ -88,7 +88,16 @@ namespace SearchDataComponents
         /// </summary>
         public void SetTable(DataTable dt, string hidenColumn, string unique, string crtColumn, string crtValue, int[] widths)
         {
-            dt.DefaultView.RowStateFilter |= DataViewRowState.Deleted;
+            // Width events wait for the new panels; the old table's panels go.
+            maskEvents = true;
+            if (panels != null)
+            {
+                foreach (Panel p in panels)
+                {
+                    this.Controls.Remove(p);
+                    p.Dispose();
+                }
+            }
             if (bs.DataSource != null)
             {
                 DataTable dt0 = bs.DataSource as DataTable;
@@ -96,15 +105,18 @@ namespace SearchDataComponents
                 dt0.Dispose();
             }
 
-            dt.CaseSensitive = false;
             if (dt == null)
             {
                 ClearTable();
+                return;
             }
             else
             {
+                dt.DefaultView.RowStateFilter |= DataViewRowState.Deleted;
+                dt.CaseSensitive = false;
                 bs.DataSource = dt;
                 Rebind();
+                dataGridViewData.Visible = true;
                 if (hidenColumn.Length > 0)
                 {
                     // Displays the hidden column last; it is also made invisible just below.
@@ -247,7 +259,7 @@ namespace SearchDataComponents
         /// because the value sits inside '...'. For example, 50% becomes 50[%] and O'Neil becomes
         /// O''Neil.
         /// </summary>
-        private static string EscapeLikeValue(string value)
+        internal static string EscapeLikeValue(string value)
         {
             StringBuilder sb = new StringBuilder();
             foreach (char ch in value)
@@ -282,6 +294,11 @@ namespace SearchDataComponents
         {
             string f = "";
             DataTable dt = bs.DataSource as DataTable;
+            // After ClearTable the boxes stay, with no table to filter.
+            if (dt == null)
+            {
+                return;
+            }
             for (int c = 0; c < dt.Columns.Count; c++)
             {
                 if (dt.Columns[c].ColumnName == column)
@@ -297,7 +314,7 @@ namespace SearchDataComponents
                 {
                     f += " AND ";
                 }
-                f += dt.Columns[c].ColumnName + " LIKE '%" + EscapeLikeValue(str) + "%'";
+                f += "[" + dt.Columns[c].ColumnName + "] LIKE '%" + EscapeLikeValue(str) + "%'";
             }
             if (f.Length == 0)
             {

@@ -278,9 +278,9 @@ namespace SearchDataComponents
 			bs.Filter = null;
 			if (crtFilter.Length > 0)
 			{
-				// Single quotes are doubled so the text stays inside the quoted pattern of the
-				// filter expression.
-				bs.Filter = column + " like '%" + crtFilter.Replace("'", "''") + "%'";
+				// The text is taken literally: wildcards and brackets are escaped and single quotes
+				// doubled, so it stays inside the quoted pattern of the filter expression.
+				bs.Filter = "[" + column + "] like '%" + NewEditData.EscapeLikeValue(crtFilter) + "%'";
 			}
 			// Rebind every time, because an earlier call may have left DataSource null.
 			dataGridViewData.DataSource = bs;
@@ -491,6 +491,7 @@ namespace SearchDataComponents
 					// handled
 					e.Handled = true;
 				}
+				stringFormat.Dispose();
 			}
 		}
 
