@@ -65,6 +65,14 @@ namespace SelleVik.Tests
                 Assert.Equal("Asia", region.Value);
                 Assert.Equal(Regions, Cached(@"Cats\may:region", "path"));
             }
+            using (Form form = new Form())
+            {
+                // A path that the repository does not know leaves the combo empty.
+                MetadataControl control = Lookups(form, new Dictionary<string, string> { { "may:area", "cat::/generalclassifiable/Nowhere" } });
+                Metadata area = control.GetMetadata("may:area");
+                area.Value = "asia";
+                Assert.Equal("", area.Value);
+            }
         }
 
         [Fact]

@@ -17,7 +17,7 @@ namespace SelleVik.Tests
         public readonly Form Form = new Form();
         public bool? UploadEnabled;
 
-        public Opened(Repository repository, string password = Repository.Password)
+        public Opened(Repository repository, string password = Repository.Password, string endpoint = null)
         {
             string document = Path.Combine(Path.GetTempPath(), "scan" + Guid.NewGuid().ToString("N") + ".pdf");
             File.WriteAllText(document, "a scanned invoice");
@@ -28,7 +28,7 @@ namespace SelleVik.Tests
             Form.Controls.Add(Plugin.UI);
             Form.Show();
             Application.DoEvents();
-            Plugin.Init(repository.Client(password));
+            Plugin.Init(endpoint == null ? repository.Client(password) : new AlfrescoNetClient.AlfrescoNet(endpoint, Repository.User, password));
             Application.DoEvents();
         }
 

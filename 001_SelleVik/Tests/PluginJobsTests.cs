@@ -49,6 +49,12 @@ namespace SelleVik.Tests
                 Assert.Equal("SAP Demo Plugin", title);
                 Assert.Null(o["may:location"]);
             }
+            // A repository that is down ends there too.
+            title = Ui.OnDialog(() => o = new Opened(repository, endpoint: "http://127.0.0.1:1/alfresco/api"), f => f.Close());
+            using (o)
+            {
+                Assert.Equal("SAP Demo Plugin", title);
+            }
         }
 
         [Fact]

@@ -69,6 +69,43 @@ namespace SelleVik.Tests
         }
 
         [Fact]
+        public void CreateUIBuildsTheFieldsThatExistWithTheFrozenOnesAboveTheRest()
+        {
+            using (Form form = new Form())
+            {
+                MetadataControl control = new MetadataControl();
+                control.Dock = DockStyle.Fill;
+                form.Controls.Add(control);
+                form.Show();
+                string json = @"{""data"":{""definition"":{""fields"":[
+                    {""type"":""property"",""name"":""may:number"",""label"":""Nummer"",""dataType"":""text"",""mandatory"":true},
+                    {""type"":""property"",""name"":""may:paid"",""label"":""Bezahlt"",""dataType"":""boolean""},
+                    {""type"":""property"",""name"":""may:note"",""label"":""Notiz"",""dataType"":""text""}]}}}";
+                control.CreateMetadata(null, null, json, new[] { "may:paid", "may:missing", "may:number", "may:note" }, new Metadata[0], new Dictionary<string, string>());
+                control.GetMetadata("may:number").Frozen = true;
+                control.CreateUI();
+                Application.DoEvents();
+                Assert.False(control.CheckMandatory());
+                control.GetMetadata("may:number").Value = "4711";
+                Assert.True(control.CheckMandatory());
+                // The frozen field stands above the scrolling panel, not behind it.
+                Panel panel = Ui.Get<Panel>(control, "panelMetadata");
+                Assert.True(panel.Top >= control.GetMetadata("may:number").control.Bottom);
+                // A boolean's empty label was never added, so only its box moves to the end.
+                Metadata paid = control.GetMetadata("may:paid");
+                Ui.Call(paid, "SetLast");
+                Assert.Equal(panel.Controls.Count - 1, panel.Controls.GetChildIndex(paid.control));
+
+                // With no definition at all there is nothing to build.
+                MetadataControl empty = new MetadataControl();
+                form.Controls.Add(empty);
+                empty.CreateMetadata(null, null, @"{""data"":{}}", new[] { "may:number" }, new Metadata[0], new Dictionary<string, string>());
+                empty.CreateUI();
+                Assert.True(empty.CheckMandatory());
+            }
+        }
+
+        [Fact]
         public void TheAmountTakesDigitsAndOneCommaAndDropsTextThatIsNoNumber()
         {
             using (Opened o = new Opened(repository))
@@ -109,6 +146,11 @@ namespace SelleVik.Tests
                 date.ValueType = "empty";
                 o.Plugin.ClearFields();
                 Assert.Equal("1899-12-30T00:00:00.000+00:00", date.Value);
+                // No date is shown blank, a date as it is.
+                DateTimePicker picker = (DateTimePicker)date.control;
+                Assert.Equal(" ", picker.CustomFormat);
+                date.Value = new DateTime(2014, 3, 5);
+                Assert.Equal("dd MM yyyy", picker.CustomFormat);
             }
         }
 

@@ -71,6 +71,15 @@ namespace SelleVik
                     }
                     catch
                     {
+                        // The workbook could not be read, so the cache serves.
+                        try
+                        {
+                            data.ReadXmlSchema(xmlSchemaPath);
+                            data.ReadXml(xmlCachePath);
+                        }
+                        catch
+                        {
+                        }
                     }
                 }
                 else
@@ -124,23 +133,17 @@ namespace SelleVik
 
             DataSet ds = new DataSet();
 
-            try
-            {
-                da.Fill(ds, "customers");
+            da.Fill(ds, "customers");
 
-                // The cache is written only after a successful fill; errors leave the old table
-                // and files unchanged.
-                data = ds.Tables["customers"];
+            // The cache is written only after a successful fill; errors leave the old table and
+            // files unchanged and reach the caller.
+            data = ds.Tables["customers"];
 
-                if (!System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(xmlCachePath)))
-                    System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(xmlCachePath));
+            if (!System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(xmlCachePath)))
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(xmlCachePath));
 
-                data.WriteXmlSchema(xmlSchemaPath);
-                data.WriteXml(xmlCachePath);
-            }
-            catch
-            {
-            }
+            data.WriteXmlSchema(xmlSchemaPath);
+            data.WriteXml(xmlCachePath);
         }
 
 
@@ -160,9 +163,6 @@ namespace SelleVik
                     string zip = dr[3].ToString();
                     string location = dr[4].ToString();
                     shortKey = shortKey.Trim();
-                    // Looks up the code before HTML stripping and line-break cleanup, so it is
-                    // matched against list values in that earlier form.
-                    List<string> existing = list.SelectMany(x => x).Where(x => x.Key == "code" && x.Value == shortKey).Select(x => x.Value).Distinct().ToList();
                     shortKey = HtmlRemoval.StripTagsCharArray(shortKey);
                     companyName = HtmlRemoval.StripTagsCharArray(companyName);
                     street = HtmlRemoval.StripTagsCharArray(street);
@@ -171,6 +171,9 @@ namespace SelleVik
 
                     shortKey = shortKey.Replace("\n", " ");
                     shortKey = shortKey.Trim();
+                    // Looks up the code after HTML stripping and line-break cleanup, in the form
+                    // that the list holds.
+                    List<string> existing = list.SelectMany(x => x).Where(x => x.Key == "code" && x.Value == shortKey).Select(x => x.Value).Distinct().ToList();
                     companyName = companyName.Replace("\n", " ");
                     companyName = companyName.Trim();
                     street = street.Replace("\n", " ");

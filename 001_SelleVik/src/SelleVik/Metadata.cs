@@ -523,20 +523,20 @@ namespace SelleVik
                     }
                     else if (type == Type.date)
                     {
-                        // With ValueType "empty", a non-null date is shown blank through a
-                        // single-space format, while null shows day 0 in the OLE Automation date
-                        // system. The value is stored either way.
+                        // With ValueType "empty", null is stored as day 0 in the OLE Automation date
+                        // system and shown blank through a single-space format, while a date is
+                        // shown as it is.
                         if (ValueType == "empty")
                         {
                             if (value != null)
                             {
                                 (control as DateTimePicker).Value = (DateTime)value;
-                                (control as DateTimePicker).CustomFormat = " ";
+                                (control as DateTimePicker).CustomFormat = "dd MM yyyy";
                             }
                             else
                             {
                                 (control as DateTimePicker).Value = DateTime.FromOADate(0);
-                                (control as DateTimePicker).CustomFormat = "dd MM yyyy";
+                                (control as DateTimePicker).CustomFormat = " ";
                             }
                         }
                         else
@@ -950,9 +950,10 @@ namespace SelleVik
                         }
                     }
                     // If both the registry and the server gave nothing, currentCats stays null and
-                    // this loop throws.
-                    foreach (MyCat mc in currentCats)
-                        cb.Items.Add(mc);
+                    // the combo stays empty.
+                    if (currentCats != null)
+                        foreach (MyCat mc in currentCats)
+                            cb.Items.Add(mc);
                 }
             }
             Changed();
@@ -1026,13 +1027,16 @@ namespace SelleVik
                 return;
             using (RegistryKey rk = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Northwind Software\ifresco Profiler\Cats"))
             {
-                // The existing entry is deleted first, matched without case, so that removed
-                // categories do not linger as stale subkeys.
+                // The existing entry's categories are deleted first, matched without case, so that
+                // removed categories do not linger as stale subkeys; its values, such as the "open
+                // recent" preference, stay.
                 foreach (string subkeyname in rk.GetSubKeyNames())
                 {
                     if (subkeyname.ToLower() == key.ToLower())
                     {
-                        rk.DeleteSubKeyTree(subkeyname);
+                        using (RegistryKey old = rk.OpenSubKey(subkeyname, true))
+                            foreach (string id in old.GetSubKeyNames())
+                                old.DeleteSubKeyTree(id);
                         break;
                     }
                 }
@@ -1376,13 +1380,15 @@ namespace SelleVik
         /// </summary>
         internal void SetLast()
         {
-            // This assumes the label, the control and the button were all added to the host, even
-            // when an empty label was skipped in AddToHost.
+            // An empty label was skipped in AddToHost, so it is not moved.
             int count = 2;
             if (button != null)
                 count = 3;
+            if (label.Text.Length == 0)
+                count--;
             int index = host.Controls.Count - count;
-            host.Controls.SetChildIndex(label, index++);
+            if (label.Text.Length > 0)
+                host.Controls.SetChildIndex(label, index++);
             host.Controls.SetChildIndex(control, index++);
             if (button != null)
                 host.Controls.SetChildIndex(button, index);

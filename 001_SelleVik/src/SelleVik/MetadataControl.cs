@@ -89,8 +89,13 @@ namespace SelleVik
 
             int maxHeight = 0;
 
-            // Every key in fieldsOrder must have a Metadata object by this point. A key that
-            // CreateMetadata left null throws here.
+            // Keys that CreateMetadata left null have no field; they are dropped, so the others
+            // are still built and checked.
+            foreach (string key in fieldsOrder)
+                if (metadata[key] == null)
+                    metadata.Remove(key);
+            fieldsOrder = Array.FindAll(fieldsOrder, key => metadata.ContainsKey(key));
+
             foreach (string key in fieldsOrder)
             {
                 Metadata ctrl = metadata[key];
@@ -122,12 +127,11 @@ namespace SelleVik
 
             }
 
-            // The frozen fields take the rows above the scrolling panel, so the panel moves down
-            // by their total height y and shrinks by the same amount. With two frozen rows of 40
-            // pixels each, y goes from 8 to 88, and the panel starts 88 pixels lower and is 88
-            // pixels shorter.
-            panelMetadata.Location = new Point(panelMetadata.Location.X, y);
-            panelMetadata.Size = new Size(panelMetadata.Size.Width, panelMetadata.Size.Height - y);
+            // The frozen fields take the rows above the scrolling panel, so the panel, which fills
+            // the control, moves down by their total height y and shrinks by the same amount. With
+            // two frozen rows of 40 pixels each, y goes from 8 to 88, and the panel starts 88
+            // pixels lower and is 88 pixels shorter.
+            this.Padding = new Padding(0, y, 0, 0);
 
             y = 8;
 
@@ -180,11 +184,13 @@ namespace SelleVik
 
             this.panelMetadata.AutoScrollPosition = new Point(0, 0);
 
-            // fieldsOrder[0] gets the focus even when it is hidden. This assumes fieldsOrder is
-            // not empty.
-            Metadata mtd = metadata[fieldsOrder[0]];
+            // fieldsOrder[0] gets the focus even when it is hidden.
+            if (fieldsOrder.Length > 0)
+            {
+                Metadata mtd = metadata[fieldsOrder[0]];
 
-            mtd.Focus();
+                mtd.Focus();
+            }
 
 
 
@@ -583,12 +589,12 @@ namespace SelleVik
                 }
                 else if(meta.MetaType == Metadata.Type.date)
                 {
-                    // The date that clearing sets depends on ValueType: "empty" gives the OLE
-                    // Automation base date (0.0), "1year" gives now plus one year, and anything
-                    // else gives now.
+                    // The date that clearing sets depends on ValueType: "empty" gives no date (the
+                    // OLE Automation base date, 0.0, shown blank), "1year" gives now plus one year,
+                    // and anything else gives now.
                     if(meta.ValueType == "empty")
                     {
-                        meta.Value = DateTime.FromOADate(0.0);
+                        meta.Value = null;
                     }
                     else if(meta.ValueType == "1year")
                     {

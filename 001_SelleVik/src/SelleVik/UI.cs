@@ -305,8 +305,9 @@ namespace SelleVik
 
                 ((Plugin)plugin).EnableUploadIntern();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Utils.DisplayError("", ex);
             }
             // The guard is cleared after the catch, so an exception inside still leaves events
             // enabled.
@@ -332,6 +333,7 @@ namespace SelleVik
             }
             catch (Exception ex)
             {
+                Metadata.RefreshXLS = false;
                 Utils.DisplayError("", ex);
                 this.Cursor = Cursors.Default;
             }
@@ -369,89 +371,95 @@ namespace SelleVik
             // The supplier code and name are captured first because GetDestination reads them from
             // these properties.
             disableEvent = true; 
-            object o = metadataControl.GetMetadata("may:supplierNumber").CustomControl;
-            SavedShortKey = (o as SearchDataComponents.NewSearch).GetValue("code");
-            SavedCompanyName = (o as SearchDataComponents.NewSearch).GetValue("name");
-
-            // destination
-            var attrDest = uploadContext.OwnerDocument.CreateAttribute("destination");
-            // Destination and title are resolved through the plugin while this control's
-            // uploadContext is still null, so they come from the form and not from the element
-            // being filled.
-            attrDest.Value = plugin.GetDestination(documentPath);
-            uploadContext.Attributes.Append(attrDest);
-
-            // title
-            var attrTitle = uploadContext.OwnerDocument.CreateAttribute("title");
-            attrTitle.Value = plugin.GetDocumentTitle(documentPath);
-            uploadContext.Attributes.Append(attrTitle);
-
-
-            // type
-            XmlAttribute attrType = uploadContext.OwnerDocument.CreateAttribute("doctype");
-            attrType.Value = "may:sapDocument";
-            uploadContext.Attributes.Append(attrType);
-
-            // tags
-            var xTags = uploadContext.OwnerDocument.CreateElement("tags");
-            // GetTags also creates any new tags in the repository, so exporting a context already
-            // has that side effect.
-            var tags = GetTags();
-
-            if (tags!=null && tags.Length>0)
+            // The guard is cleared however the export ends, so later changes are handled again.
+            try
             {
-                foreach (var tag in tags)
+                object o = metadataControl.GetMetadata("may:supplierNumber").CustomControl;
+                SavedShortKey = (o as SearchDataComponents.NewSearch).GetValue("code");
+                SavedCompanyName = (o as SearchDataComponents.NewSearch).GetValue("name");
+
+                // destination
+                var attrDest = uploadContext.OwnerDocument.CreateAttribute("destination");
+                // Destination and title are resolved through the plugin while this control's
+                // uploadContext is still null, so they come from the form and not from the element
+                // being filled.
+                attrDest.Value = plugin.GetDestination(documentPath);
+                uploadContext.Attributes.Append(attrDest);
+
+                // title
+                var attrTitle = uploadContext.OwnerDocument.CreateAttribute("title");
+                attrTitle.Value = plugin.GetDocumentTitle(documentPath);
+                uploadContext.Attributes.Append(attrTitle);
+
+
+                // type
+                XmlAttribute attrType = uploadContext.OwnerDocument.CreateAttribute("doctype");
+                attrType.Value = "may:sapDocument";
+                uploadContext.Attributes.Append(attrType);
+
+                // tags
+                var xTags = uploadContext.OwnerDocument.CreateElement("tags");
+                // GetTags also creates any new tags in the repository, so exporting a context already
+                // has that side effect.
+                var tags = GetTags();
+
+                if (tags!=null && tags.Length>0)
                 {
-                    var xTag = uploadContext.OwnerDocument.CreateElement("tag");
+                    foreach (var tag in tags)
+                    {
+                        var xTag = uploadContext.OwnerDocument.CreateElement("tag");
 
-                    var attrName = uploadContext.OwnerDocument.CreateAttribute("name");
-                    attrName.Value = tag.name;
-                    xTag.Attributes.Append(attrName);
+                        var attrName = uploadContext.OwnerDocument.CreateAttribute("name");
+                        attrName.Value = tag.name;
+                        xTag.Attributes.Append(attrName);
 
-                    var attrUuid = uploadContext.OwnerDocument.CreateAttribute("uuid");
-                    attrUuid.Value = tag.nodeRef;
-                    xTag.Attributes.Append(attrUuid);
+                        var attrUuid = uploadContext.OwnerDocument.CreateAttribute("uuid");
+                        attrUuid.Value = tag.nodeRef;
+                        xTag.Attributes.Append(attrUuid);
 
-                    xTags.AppendChild(xTag);
+                        xTags.AppendChild(xTag);
+                    }
                 }
+                uploadContext.AppendChild(xTags);
+
+
+                // metadatas
+                var xMetadatas = uploadContext.OwnerDocument.CreateElement("metadatas");
+                var metadatas = GetMetadata();
+                foreach (var metadata in metadatas)
+                {
+                    string value = metadata.Value.ToString();
+                    // Amounts are stored with a point as decimal separator, e.g. "12,50" becomes
+                    // "12.50".
+                    if (metadata.Name == "recordAmount")
+                        value = value.Replace(",", ".");
+
+                    var xMetadata = uploadContext.OwnerDocument.CreateElement("metadata");
+
+                    var attrMetadataName = uploadContext.OwnerDocument.CreateAttribute("name");
+                    attrMetadataName.Value = metadata.Name;
+                    xMetadata.Attributes.Append(attrMetadataName);
+
+                    var attrMetadataValue = uploadContext.OwnerDocument.CreateAttribute("value");
+                    attrMetadataValue.Value = value;
+                    xMetadata.Attributes.Append(attrMetadataValue);
+
+                    var attrMetadataModel = uploadContext.OwnerDocument.CreateAttribute("model");
+                    attrMetadataModel.Value = metadata.Model;
+                    xMetadata.Attributes.Append(attrMetadataModel);
+
+                    xMetadatas.AppendChild(xMetadata);
+                }
+                uploadContext.AppendChild(xMetadatas);
+
+                // Cleared so a later destination lookup does not reuse this supplier.
+                SavedShortKey = null;
+                SavedCompanyName = null;
             }
-            uploadContext.AppendChild(xTags);
-
-
-            // metadatas
-            var xMetadatas = uploadContext.OwnerDocument.CreateElement("metadatas");
-            var metadatas = GetMetadata();
-            foreach (var metadata in metadatas)
+            finally
             {
-                string value = metadata.Value.ToString();
-                // Amounts are stored with a point as decimal separator, e.g. "12,50" becomes
-                // "12.50".
-                if (metadata.Name == "recordAmount")
-                    value = value.Replace(",", ".");
-
-                var xMetadata = uploadContext.OwnerDocument.CreateElement("metadata");
-
-                var attrMetadataName = uploadContext.OwnerDocument.CreateAttribute("name");
-                attrMetadataName.Value = metadata.Name;
-                xMetadata.Attributes.Append(attrMetadataName);
-
-                var attrMetadataValue = uploadContext.OwnerDocument.CreateAttribute("value");
-                attrMetadataValue.Value = value;
-                xMetadata.Attributes.Append(attrMetadataValue);
-
-                var attrMetadataModel = uploadContext.OwnerDocument.CreateAttribute("model");
-                attrMetadataModel.Value = metadata.Model;
-                xMetadata.Attributes.Append(attrMetadataModel);
-
-                xMetadatas.AppendChild(xMetadata);
+                disableEvent = false;
             }
-            uploadContext.AppendChild(xMetadatas);
-
-            // Cleared so a later destination lookup does not reuse this supplier.
-            SavedShortKey = null;
-            SavedCompanyName = null;
-            disableEvent = false;
-
         }
 
         /// <summary>
@@ -517,7 +525,6 @@ namespace SelleVik
 
                 id = AlfrescoUpload.UploadDocument(plugin, alf, fileName, doctype);
 
-                // Reached only on success; after a failed upload the temp copy stays in place.
                 System.IO.File.Delete(fileName);
                 SavedShortKey = null;
                 SavedCompanyName = null;
@@ -525,6 +532,16 @@ namespace SelleVik
             catch (Exception ex)
             {
                 id = "!" + ex.Message;
+                // A failed upload removes its temp copy too, but never the document itself; a
+                // copy that cannot be removed stays.
+                try
+                {
+                    if (fileName.Length > 0 && fileName != plugin.DocumentPath)
+                        System.IO.File.Delete(fileName);
+                }
+                catch (Exception)
+                {
+                }
             }
             // The guard and context are always reset here, so the next call starts from the form
             // again.
