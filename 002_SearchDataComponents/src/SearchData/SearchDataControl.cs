@@ -151,7 +151,7 @@ namespace SearchData
                 c.ToolTipText = searchTooltipText;
             }
             // Tag -1 marks the filter row. dgv_Sorted and SelectionChanged find it by this tag.
-            row1.Tag = -1; ;
+            row1.Tag = -1;
             ChangeColors(row1);
             this.dgv.Rows.Add(row1);
             for (int i = 0; i < values.Length; i++)
@@ -375,7 +375,7 @@ namespace SearchData
                 row1.Cells.Add(c);
                 c.ToolTipText = searchTooltipText;
             }
-            row1.Tag = -1; ;
+            row1.Tag = -1;
             ChangeColors(row1);
             this.dgv.Rows.Add(row1);
             for (int i = 0; i < table.Rows.Count; i++)
@@ -505,16 +505,15 @@ namespace SearchData
         /// </summary>
         private void ChangeColors(DataGridViewRow r)
         {
-            Color c;
             if (this.autoExpand)
             {
-                r.DefaultCellStyle.BackColor = r.DefaultCellStyle.SelectionBackColor = c = this.dgv.DefaultCellStyle.BackColor;
+                r.DefaultCellStyle.BackColor = r.DefaultCellStyle.SelectionBackColor = this.dgv.DefaultCellStyle.BackColor;
             }
             else
             {
-                r.DefaultCellStyle.BackColor = r.DefaultCellStyle.SelectionBackColor = c = Color.LightYellow;
+                r.DefaultCellStyle.BackColor = r.DefaultCellStyle.SelectionBackColor = Color.LightYellow;
             }
-            r.DefaultCellStyle.ForeColor = r.DefaultCellStyle.SelectionForeColor = c = this.dgv.DefaultCellStyle.ForeColor;
+            r.DefaultCellStyle.ForeColor = r.DefaultCellStyle.SelectionForeColor = this.dgv.DefaultCellStyle.ForeColor;
         }
 
         /// <summary>
@@ -889,35 +888,15 @@ namespace SearchData
             return l.ToArray();
         }
 
-        /// <summary>
-        /// Lock-free add and remove: the handler field is swapped with CompareExchange. If another
-        /// thread changed it in between, the loop retries. The same pattern is used for every event
-        /// below.
-        /// </summary>
         public event ColumnsChangedDelegate ColumnsChanged
         {
             add
             {
-                ColumnsChangedDelegate d1 = this.columnsChangedHandler;
-                ColumnsChangedDelegate d2, d3;
-                do
-                {
-                    d2 = d1;
-                    d3 = (ColumnsChangedDelegate)Delegate.Combine(d2, value);
-                    d1 = System.Threading.Interlocked.CompareExchange<ColumnsChangedDelegate>(ref this.columnsChangedHandler, d3, d2);
-                } while (d1 != d2);
-
+                this.columnsChangedHandler += value;
             }
             remove
             {
-                ColumnsChangedDelegate d1 = this.columnsChangedHandler;
-                ColumnsChangedDelegate d2, d3;
-                do
-                {
-                    d2 = d1;
-                    d3 = (ColumnsChangedDelegate)Delegate.Remove(d2, value);
-                    d1 = System.Threading.Interlocked.CompareExchange<ColumnsChangedDelegate>(ref this.columnsChangedHandler, d3, d2);
-                } while (d1 != d2);
+                this.columnsChangedHandler -= value;
             }
         }
         public delegate void ColumnsChangedDelegate();
@@ -926,25 +905,11 @@ namespace SearchData
         {
             add
             {
-                ExpandedDelegate d1 = this.expandedHandler;
-                ExpandedDelegate d2, d3;
-                do
-                {
-                    d2 = d1;
-                    d3 = (ExpandedDelegate)Delegate.Combine(d2, value);
-                    d1 = System.Threading.Interlocked.CompareExchange<ExpandedDelegate>(ref this.expandedHandler, d3, d2);
-                } while (d1 != d2);
+                this.expandedHandler += value;
             }
             remove
             {
-                ExpandedDelegate d1 = this.expandedHandler;
-                ExpandedDelegate d2, d3;
-                do
-                {
-                    d2 = d1;
-                    d3 = (ExpandedDelegate)Delegate.Remove(d2, value);
-                    d1 = System.Threading.Interlocked.CompareExchange<ExpandedDelegate>(ref this.expandedHandler, d3, d2);
-                } while (d1 != d2);
+                this.expandedHandler -= value;
             }
         }
         /// <summary>
@@ -967,25 +932,11 @@ namespace SearchData
         {
             add
             {
-                SelectedChangedDelegate d1 = this.selectedChangedHandler;
-                SelectedChangedDelegate d2, d3;
-                do
-                {
-                    d2 = d1;
-                    d3 = (SelectedChangedDelegate)Delegate.Combine(d2, value);
-                    d1 = System.Threading.Interlocked.CompareExchange<SelectedChangedDelegate>(ref this.selectedChangedHandler, d3, d2);
-                } while (d1 != d2);
+                this.selectedChangedHandler += value;
             }
             remove
             {
-                SelectedChangedDelegate d1 = this.selectedChangedHandler;
-                SelectedChangedDelegate d2, d3;
-                do
-                {
-                    d2 = d1;
-                    d3 = (SelectedChangedDelegate)Delegate.Remove(d2, value);
-                    d1 = System.Threading.Interlocked.CompareExchange<SelectedChangedDelegate>(ref this.selectedChangedHandler, d3, d2);
-                } while (d1 != d2);
+                this.selectedChangedHandler -= value;
             }
         }
         public delegate void SelectedChangedDelegate(bool selected);
@@ -1095,25 +1046,11 @@ namespace SearchData
         {
             add
             {
-                EditChangedDelegate d1 = this.editChangedHandler;
-                EditChangedDelegate d2, d3;
-                do
-                {
-                    d2 = d1;
-                    d3 = (EditChangedDelegate)Delegate.Combine(d2, value);
-                    d1 = System.Threading.Interlocked.CompareExchange<EditChangedDelegate>(ref this.editChangedHandler, d3, d2);
-                } while (d1 != d2);
+                this.editChangedHandler += value;
             }
             remove
             {
-                EditChangedDelegate d1 = this.editChangedHandler;
-                EditChangedDelegate d2, d3;
-                do
-                {
-                    d2 = d1;
-                    d3 = (EditChangedDelegate)Delegate.Remove(d2, value);
-                    d1 = System.Threading.Interlocked.CompareExchange<EditChangedDelegate>(ref this.editChangedHandler, d3, d2);
-                } while (d1 != d2);
+                this.editChangedHandler -= value;
             }
         }
         public delegate void EditChangedDelegate();

@@ -325,16 +325,16 @@ namespace SearchDataComponents
                 bs.Filter = f;
             }
             dataGridViewData.DataSource = bs;
-            int n1 = 0;
+            int searchableColumns = 0;
             for (int c = 0; c < dt.Columns.Count; c++)
             {
                 if (dt.Columns[c].ColumnName == column)
                 {
                     continue;
                 }
-                n1++;
+                searchableColumns++;
             }
-            if (n1 < 2 && dataGridViewData.Rows.Count > 0)
+            if (searchableColumns < 2 && dataGridViewData.Rows.Count > 0)
             {
                 for (int c = 0; c < dt.Columns.Count; c++)
                 {
