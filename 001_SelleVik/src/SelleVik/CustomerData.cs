@@ -4,7 +4,6 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Data.OleDb;
-using SelleVik;
 
 namespace SelleVik
 {
@@ -121,11 +120,10 @@ namespace SelleVik
             // An empty file name leaves the current table as it is.
             if (file == "")
                 return;
-            string path = file;
 
             OleDbConnectionStringBuilder builder = new OleDbConnectionStringBuilder();
             builder.Provider = "Microsoft.Jet.OLEDB.4.0";
-            builder.DataSource = path;
+            builder.DataSource = file;
             // Excel 8.0 through the Jet provider reads the older .xls format.
             builder["Extended Properties"] = "Excel 8.0";
             string conn = builder.ConnectionString;

@@ -238,9 +238,7 @@ namespace SelleVik
                     }
                     finally
                     {
-                        // The using block only serves to dispose the dialog, and it does so even
-                        // if an exception occurs above.
-                        using (il) { }
+                        il.Dispose();
                     }
                 }
             }
@@ -417,8 +415,6 @@ namespace SelleVik
                         {
                             SetCats(RefreshXLS);
                         }
-                        const string param = "id";
-                        var zz = ns.GetValue(param);
                         return ns.GetValue();
                     }
                     else if (isCombo)
@@ -1000,7 +996,7 @@ namespace SelleVik
                 // Writing the cursor position back to itself makes the wait cursor appear straight
                 // away.
                 Cursor.Position = Cursor.Position;
-                AlfrescoNetClient.CategoryNode category = alf.CategoryFromPath((string)cs[2]);
+                AlfrescoNetClient.CategoryNode category = alf.CategoryFromPath(cs[2]);
                 // An unknown path leaves currentCats unchanged, which may still be null.
                 if (category != null)
                 {
@@ -1438,21 +1434,21 @@ namespace SelleVik
         {
             // Ids are moved to the front, most recent first, and duplicates are removed. For
             // example "a,b,c" plus selection [c] gives "c,a,b".
-            List<string> recentList3 = new List<string>(this.recentList.Split(new char[] { ',' }));
+            List<string> recentIds = new List<string>(this.recentList.Split(new char[] { ',' }));
             foreach (MyCat mc in categs)
             {
-                for (int z = recentList3.Count - 1; z >= 0; z--)
+                for (int z = recentIds.Count - 1; z >= 0; z--)
                 {
-                    if (mc.Id == recentList3[z])
+                    if (mc.Id == recentIds[z])
                     {
-                        recentList3.RemoveAt(z);
+                        recentIds.RemoveAt(z);
                         break;
                     }
                 }
-                recentList3.Insert(0, mc.Id);
+                recentIds.Insert(0, mc.Id);
             }
             string rl = "";
-            foreach (string s in recentList3)
+            foreach (string s in recentIds)
                 rl += s + ',';
             // Trimming removes the trailing comma and the empty leading entry that an empty list
             // would leave.

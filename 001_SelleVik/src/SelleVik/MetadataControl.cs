@@ -72,11 +72,11 @@ namespace SelleVik
 
         public void CreateUI()
         {
-            Point textBoxPosition = this.labelTemplate.Location;
-            Point labelBoxPosition = this.textBoxTemplate.Location;
+            Point labelPosition = this.labelTemplate.Location;
+            Point textBoxPosition = this.textBoxTemplate.Location;
 
 
-            Size labelBoxSize = this.labelTemplate.Size;
+            Size labelSize = this.labelTemplate.Size;
 
             Size textBoxSize = this.textBoxTemplate.Size;
 
@@ -87,7 +87,7 @@ namespace SelleVik
             labelTemplate.Visible = false;
             textBoxTemplate.Visible = false;
 
-            int maxHeight = 0;
+            int rowHeight = 0;
 
             // Keys that CreateMetadata left null have no field; they are dropped, so the others
             // are still built and checked.
@@ -107,13 +107,13 @@ namespace SelleVik
 
                         // The value column is narrowed by the scroll bar width so fields in both
                         // areas line up whether or not the panel shows a scroll bar.
-                        ctrl.SetPosition(textBoxPosition.X, textBoxPosition.X + labelBoxSize.Width, labelBoxPosition.X, labelBoxPosition.X + textBoxSize.Width - SystemInformation.VerticalScrollBarWidth, y);
+                        ctrl.SetPosition(labelPosition.X, labelPosition.X + labelSize.Width, textBoxPosition.X, textBoxPosition.X + textBoxSize.Width - SystemInformation.VerticalScrollBarWidth, y);
 
-                        // maxHeight holds only this row's height (template height plus a 6 pixel
-                        // gap plus whatever the field's CreateUI returns), not a running maximum.
-                        maxHeight = textBoxSize.Height + 6 + ctrl.CreateUI(this);
+                        // A row's height is the template height plus a 6 pixel gap plus whatever
+                        // the field's CreateUI returns.
+                        rowHeight = textBoxSize.Height + 6 + ctrl.CreateUI(this);
 
-                        y += maxHeight;
+                        y += rowHeight;
                     }
                     else
                     {
@@ -144,7 +144,7 @@ namespace SelleVik
                     if (ctrl.Visible)
                     {
 
-                        ctrl.SetPosition(textBoxPosition.X, textBoxPosition.X + labelBoxSize.Width, labelBoxPosition.X, labelBoxPosition.X + textBoxSize.Width - SystemInformation.VerticalScrollBarWidth, y);
+                        ctrl.SetPosition(labelPosition.X, labelPosition.X + labelSize.Width, textBoxPosition.X, textBoxPosition.X + textBoxSize.Width - SystemInformation.VerticalScrollBarWidth, y);
 
                         y += textBoxSize.Height + 6 + ctrl.CreateUI(panelMetadata);
                     }
@@ -164,7 +164,7 @@ namespace SelleVik
             // reaches past the last field.
             Panel bottomImage = new Panel();
 
-            bottomImage.Location = new Point(textBoxPosition.X, y);
+            bottomImage.Location = new Point(labelPosition.X, y);
             bottomImage.Size = new Size(8, 8);
 
             panelMetadata.Controls.Add(bottomImage);
@@ -500,7 +500,7 @@ namespace SelleVik
                 }
 
                 // With no allowed values the selector is null instead of an empty array.
-                object selector = items.Count > 0 ? (object)items.ToArray() : (object)null;
+                object selector = items.Count > 0 ? items.ToArray() : null;
 
                 // A lookup entry takes priority over list constraints and replaces the selector
                 // with the lookup string.

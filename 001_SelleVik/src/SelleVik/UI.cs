@@ -118,7 +118,7 @@ namespace SelleVik
                     tagsControl.LoadTags(alf, false);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
 
@@ -261,7 +261,7 @@ namespace SelleVik
             return destination;
         }
 
-        private void metadataControl1_MetadataChanged(string name)
+        private void metadataControl_MetadataChanged(string name)
         {
             // The guard stops the field updates below from raising this handler again, and keeps
             // it quiet while an upload or context export runs.
@@ -643,8 +643,7 @@ namespace SelleVik
             }
             else
             {
-                var result = metadataControl.GetMetadata();
-                return result;
+                return metadataControl.GetMetadata();
             }
         }
 
@@ -742,7 +741,7 @@ namespace SelleVik
             // 
             resources.ApplyResources(this.metadataControl, "metadataControl");
             this.metadataControl.Name = "metadataControl";
-            this.metadataControl.MetadataChanged += new MetadataControl.MetadataChangedDelegate(this.metadataControl1_MetadataChanged);
+            this.metadataControl.MetadataChanged += new MetadataControl.MetadataChangedDelegate(this.metadataControl_MetadataChanged);
             // 
             // UI
             // 
